@@ -15,8 +15,10 @@ namespace InwerterApp
         // get energy from Fronius Primo 5000 and send to the API
         static HttpClient client = new HttpClient();
       
-        static string _apiToken = "YOUR_API_TOKEN";
-        static string sourceGuid = "YOUR_SOURCE_ENERGY_GUID";
+        static string _apiToken = Environment.GetEnvironmentVariable("API_TOKEN") ?? "YOUR_API_TOKEN";
+        static string sourceGuid = Environment.GetEnvironmentVariable("SOURCE_ENERGY_GUID") ?? "YOUR_SOURCE_ENERGY_GUID";
+        static string inverterUrl = Environment.GetEnvironmentVariable("INVERTER_URL") ?? "http://192.168.1.180/solar_api/v1/";
+        static string apiUrl = Environment.GetEnvironmentVariable("API_URL") ?? "https://energy-api.example/api/";
         
         public static void Main(string[] args)
         {
@@ -39,7 +41,7 @@ namespace InwerterApp
         /// <returns></returns>
         private static DateTime GetLastProductionDate()
         {
-            string baseUrl = "https://energy-api.example/api/";
+            string baseUrl = apiUrl;
             string path = "GenerationProduction/GetLastProductionDate";
 
             path = path + "?sourceEnergyGuid=";
@@ -78,7 +80,7 @@ namespace InwerterApp
         /// <returns></returns>
         private static string SetEnergy(string parJson)
         {
-            string baseUrl = "https://energy-api.example/api/";
+            string baseUrl = apiUrl;
 
             var laska = new RestClient();
             laska.BaseUrl = new Uri(baseUrl + "GenerationProduction/Add");
@@ -106,7 +108,7 @@ namespace InwerterApp
             int day = dt.Day;
             int startHour = dt.Hour;
 
-            string baseUrl = "http://192.168.1.180/solar_api/v1/";
+            string baseUrl = inverterUrl;
             string path = "GetArchiveData.cgi";
             path = path + "?Scope=System";
             path = path + "&StartDate=" + day + "." + month + "." + year;
@@ -162,7 +164,7 @@ namespace InwerterApp
 
             GenerationClass g = new GenerationClass();
 
-            g.SourceEnergyGuid = "YOUR_SOURCE_ENERGY_GUID";
+            g.SourceEnergyGuid = sourceGuid;
 
             int day4Jsonint = year * 10000 + month * 100 + day;
             DateTime dt2 = new DateTime(year, month, day);
