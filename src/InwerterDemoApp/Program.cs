@@ -47,15 +47,15 @@ namespace InwerterApp
             path = path + "?sourceEnergyGuid=";
             path = path + sourceGuid;
 
-            var laskaLastProductionDate = new RestClient();
-            laskaLastProductionDate.BaseUrl = new Uri(baseUrl + path);
+            var restClientLastProductionDate = new RestClient();
+            restClientLastProductionDate.BaseUrl = new Uri(baseUrl + path);
 
             var requestLastProductionDate = new RestRequest("", Method.GET);
 
             requestLastProductionDate.RequestFormat = DataFormat.Json;
             requestLastProductionDate.AddHeader("Token", _apiToken);
 
-            IRestResponse response = laskaLastProductionDate.Execute(requestLastProductionDate);
+            IRestResponse response = restClientLastProductionDate.Execute(requestLastProductionDate);
 
             string lastProductionDate = response.Content;
 
@@ -82,8 +82,8 @@ namespace InwerterApp
         {
             string baseUrl = apiUrl;
 
-            var laska = new RestClient();
-            laska.BaseUrl = new Uri(baseUrl + "GenerationProduction/Add");
+            var restClient = new RestClient();
+            restClient.BaseUrl = new Uri(baseUrl + "GenerationProduction/Add");
 
             var request = new RestRequest("", Method.POST);
 
@@ -91,7 +91,7 @@ namespace InwerterApp
             request.AddHeader("Token", _apiToken);
             request.AddJsonBody(parJson);
 
-            IRestResponse response = laska.Execute(request);
+            IRestResponse response = restClient.Execute(request);
 
             return response.StatusCode.ToString();
         }
@@ -115,14 +115,14 @@ namespace InwerterApp
             path = path + "&EndDate=" + day + "." + month + "." + year;
             path = path + "&Channel=EnergyReal_WAC_Sum_Produced";
 
-            var laska = new RestClient();
-            laska.BaseUrl = new Uri(baseUrl + path);
+            var restClient = new RestClient();
+            restClient.BaseUrl = new Uri(baseUrl + path);
 
             var request = new RestRequest("", Method.GET);
 
             request.RequestFormat = DataFormat.Json;
 
-            IRestResponse response = laska.Execute(request);
+            IRestResponse response = restClient.Execute(request);
 
             if (response.IsSuccessful)
             {
