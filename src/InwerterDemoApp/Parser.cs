@@ -37,7 +37,7 @@ namespace InwerterApp
             GodzinyEnergia godzinaEnergia = new GodzinyEnergia();
 
             NumberStyles styles = NumberStyles.AllowDecimalPoint;
-            CultureInfo currency = new CultureInfo("en-US");
+            CultureInfo culture = new CultureInfo("en-US");
 
             while ((line = jsonReader.ReadLine()) != null)
             {
@@ -50,7 +50,7 @@ namespace InwerterApp
                 int godzina = sekundy / 3600;
                 string energiaString = words[1].Trim().Replace("\"", "");
                  
-                godzinaEnergia.Energia += decimal.Parse(energiaString, styles, currency);
+                godzinaEnergia.Energia += decimal.Parse(energiaString, styles, culture);
 
                 if (godzina > startGodzina)
                 {
