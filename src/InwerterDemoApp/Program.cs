@@ -160,8 +160,6 @@ namespace InwerterApp
         /// <returns></returns>
         private static string prepareJson(int year, int month, int day, int startHour, List<GodzinyEnergia> energyList)
         {
-            string result = null;
-
             GenerationClass g = new GenerationClass();
 
             g.SourceEnergyGuid = sourceGuid;
@@ -188,8 +186,7 @@ namespace InwerterApp
                 g.Items.Add(item);
             }
 
-            result = JsonConvert.SerializeObject(g);
-            return result;
+            return JsonConvert.SerializeObject(g);
         }
     }
 }
